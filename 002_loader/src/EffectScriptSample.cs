@@ -1,0 +1,36 @@
+/// <summary>
+/// Empty template: every Unity message here has an empty body.
+/// </summary>
+public class EffectScriptSample : NcEffectBehaviour
+{
+	
+	void Awake ()
+	{
+		
+	}
+
+	void Start ()
+	{
+	
+	}
+	
+	void Update ()
+	{
+		
+	}
+
+	void FixedUpdate()
+	{
+		
+	}
+
+	public void LateUpdate ()
+	{
+		
+	}
+	
+	void OnDrawGizmos()
+	{
+		
+	}
+}
