@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using com.loader;
 using UnityEngine;
 using Xunit;
@@ -235,5 +236,18 @@ public class AssetManagerTests : SceneTest, IDisposable
             Assert.NotNull(g.GetComponent<UIAtlas>());
             Assert.NotNull(g.GetComponent<BoxCollider>());
         }
+    }
+
+    [Fact]
+    public void serverBundleReleasedOnLoadIsLoadedAnewWhenRequestedAgain()
+    {
+        put("s/" + HjFilePath.gameVersionPath, "1;2");
+        List<string> got = new List<string>();
+        LoadAssetFinish read = l => got.Add(Encoding.UTF8.GetString(((HjWwwLoader)l).downloader.bytes));
+        HjWwwLoader first = am.updateAssetBundle(HjFilePath.serverPathRoot, HjFilePath.gameVersionPath, read, false, true);
+        PlayerLoopStandIn.Run(() => got.Count == 1, 3);
+        Assert.NotSame(first, am.updateAssetBundle(HjFilePath.serverPathRoot, HjFilePath.gameVersionPath, read, false, true));
+        PlayerLoopStandIn.Run(() => got.Count == 2, 3);
+        Assert.Equal(new[] { "1;2", "1;2" }, got);
     }
 }

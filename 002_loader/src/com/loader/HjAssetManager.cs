@@ -341,6 +341,7 @@ namespace com.loader
         public void unloadAsset(string path, string fileName, AssetType type = AssetType.ASSET_BUNDLE, bool unload = false)
         {
             string url = path + fileName;
+            unloadAssetByUrl(url, type, unload); // as given, e.g. under serverPathRoot
             // Strip either root and then try both, because loadAssetBundle may have cached the
             // bundle under either one. Example: dataPath + "a.unity3d" releases dataPath +
             // "a.unity3d" and persistentDataPath + "a.unity3d".
