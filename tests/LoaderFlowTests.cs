@@ -9,7 +9,7 @@ using Xunit;
 /// HjGameLoading on the loader scene, with the shipped data and a copy of the server stand-in as a
 /// file:// folder.
 /// </summary>
-public class LoaderFlowTests : SceneTest
+public class LoaderFlowTests : SceneTest, IDisposable
 {
     readonly string _root = Path.Combine(Path.GetTempPath(), "loader-" + Guid.NewGuid().ToString("N"));
     readonly string _server;
@@ -28,6 +28,11 @@ public class LoaderFlowTests : SceneTest
         Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         Application.persistentDataPath = Path.Combine(_root, "persistent");
         HjFilePath.serverPathRoot = "file:///" + _server + "/";
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_root, true);
     }
 
     HjGameLoading start()
