@@ -14,6 +14,7 @@ public class HjEffectDelayStart : MonoBehaviour {
     public void startCount()
     {
         _timeOut = Time.time + delay;
+        HjGlobalFrameManager.GetInstance().Add(onTime, 2);
         // The object stays hidden until onTime sees Time.time reach _timeOut.
         this.gameObject.SetActive(false);
     }

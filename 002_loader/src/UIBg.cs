@@ -25,6 +25,7 @@ public class UIBg : MonoBehaviour
 
 	void ScreenSizeChanged()
 	{
+		UpdateScreenSize();
 	}
 
 	void UpdateScreenSize()
