@@ -121,11 +121,12 @@ namespace UnityEngine
             return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
         }
 
+        /// <summary>A script that became live after this frame's Start waits for the next frame.</summary>
         static void sendAll(List<MonoBehaviour> live, string message)
         {
             foreach (MonoBehaviour mb in live)
             {
-                if (isLive(mb))
+                if (mb.started && isLive(mb))
                 {
                     send(mb, message);
                 }
