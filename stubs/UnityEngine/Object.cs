@@ -1,8 +1,6 @@
 // Stand-in for Unity 4's UnityEngine (not Unity): Object, Component, Behaviour and MonoBehaviour.
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
