@@ -39,6 +39,15 @@ public static class LoaderScene
         return new GameObject("GameLoading");
     }
 
+    /// <summary>
+    /// The label's text while the player can see it, else null.
+    /// </summary>
+    public static string shown(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
     static GameObject child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);

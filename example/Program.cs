@@ -45,22 +45,17 @@ public static class Program
 
     static void showScreen()
     {
-        show("progress", text("UI/loading_1/progressValue_txt"));
-        show("tip", text("UI/loading_1/progress_txt"));
-        show("dialog", text("UI/loadingTips/tip") + " " + text("UI/loadingTips/win_1/btn_1/tip")
-            + text("UI/loadingTips/win_2/btn_1/tip") + " " + text("UI/loadingTips/win_2/btn_2/tip"));
-        show("button", text("UI/loading_1/btnRelogin/tip"));
+        show("progress", LoaderScene.shown("UI/loading_1/progressValue_txt"));
+        show("tip", LoaderScene.shown("UI/loading_1/progress_txt"));
+        show("dialog", LoaderScene.shown("UI/loadingTips/tip") + " " + LoaderScene.shown("UI/loadingTips/win_1/btn_1/tip")
+            + LoaderScene.shown("UI/loadingTips/win_2/btn_1/tip") + " " + LoaderScene.shown("UI/loadingTips/win_2/btn_2/tip"));
+        show("button", LoaderScene.shown("UI/loading_1/btnRelogin/tip"));
     }
 
-    /// <summary>The label's text while the player can see it.</summary>
-    static string text(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        return go == null ? "" : go.GetComponent<UILabel>().text;
-    }
-
+    /// <summary>Prints a label's text, or hidden labels' texts, when it changes.</summary>
     static void show(string what, string value)
     {
+        value = value ?? "";
         string last;
         if (value.Trim().Length > 0 && (!_shown.TryGetValue(what, out last) || last != value))
         {

@@ -58,13 +58,6 @@ public class LoaderFlowTests : SceneTest, IDisposable
         return condition();
     }
 
-    /// <summary>The label's text while it is shown, else null.</summary>
-    static string shown(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
     static void click(string path)
     {
         GameObject.Find(path).SendMessage("OnClick");
@@ -112,9 +105,9 @@ public class LoaderFlowTests : SceneTest, IDisposable
     {
         setServerFile("Config/GameVersion.unity3d", "1.0.1;1.0.0.2;2;2;1;2");
         start();
-        Assert.True(runUntil(() => !string.IsNullOrEmpty(shown("UI/loadingTips/tip"))));
-        Assert.Equal("新版本正在上架，请稍后再试", shown("UI/loadingTips/tip"));
-        Assert.Equal("退出游戏", shown("UI/loadingTips/win_1/btn_1/tip"));
+        Assert.True(runUntil(() => !string.IsNullOrEmpty(LoaderScene.shown("UI/loadingTips/tip"))));
+        Assert.Equal("新版本正在上架，请稍后再试", LoaderScene.shown("UI/loadingTips/tip"));
+        Assert.Equal("退出游戏", LoaderScene.shown("UI/loadingTips/win_1/btn_1/tip"));
         click("UI/loadingTips/win_1/btn_1");
         Assert.True(_activity.closed);
         Assert.True(PlayerLoopStandIn.hasQuit);
@@ -128,16 +121,16 @@ public class LoaderFlowTests : SceneTest, IDisposable
         File.WriteAllText(list, File.ReadAllText(list).Replace("size=\"20\" first=\"1\"", "size=\"3145728\" first=\"1\""));
         _activity = new GameActivity { netType = "4G" };
         start();
-        Assert.True(runUntil(() => !string.IsNullOrEmpty(shown("UI/loadingTips/tip"))));
-        Assert.Equal("需要更新 3.00M 的更新包，是否更新？", shown("UI/loadingTips/tip"));
-        Assert.Equal("退出游戏", shown("UI/loadingTips/win_2/btn_2/tip"));
+        Assert.True(runUntil(() => !string.IsNullOrEmpty(LoaderScene.shown("UI/loadingTips/tip"))));
+        Assert.Equal("需要更新 3.00M 的更新包，是否更新？", LoaderScene.shown("UI/loadingTips/tip"));
+        Assert.Equal("退出游戏", LoaderScene.shown("UI/loadingTips/win_2/btn_2/tip"));
         click("UI/loadingTips/win_2/btn_2");
         Assert.True(_activity.closed && PlayerLoopStandIn.hasQuit);
 
         restart();
-        Assert.True(runUntil(() => shown("UI/loadingTips/win_2/btn_1/tip") == "立即更新"));
+        Assert.True(runUntil(() => LoaderScene.shown("UI/loadingTips/win_2/btn_1/tip") == "立即更新"));
         click("UI/loadingTips/win_2/btn_1");
-        Assert.Null(shown("UI/loadingTips/tip"));
+        Assert.Null(LoaderScene.shown("UI/loadingTips/tip"));
         Assert.True(runUntil(mainGameStarted));
     }
 
@@ -146,7 +139,7 @@ public class LoaderFlowTests : SceneTest, IDisposable
     {
         _activity = new GameActivity { loginSucceeds = false };
         start();
-        Assert.True(runUntil(() => shown("UI/loading_1/btnRelogin/tip") == "重新登录"));
+        Assert.True(runUntil(() => LoaderScene.shown("UI/loading_1/btnRelogin/tip") == "重新登录"));
         _activity.loginSucceeds = true;
         click("UI/loading_1/btnRelogin");
         Assert.Null(GameObject.Find("UI/loading_1/btnRelogin"));
@@ -170,7 +163,7 @@ public class LoaderFlowTests : SceneTest, IDisposable
             restart();
             PlayerLoopStandIn.Run(null, 60);
             Assert.Equal(c[0] == "CancelForceUpdate", PlayerLoopStandIn.hasQuit);
-            Assert.Equal(c[1], shown("UI/loadingTips/tip"));
+            Assert.Equal(c[1], LoaderScene.shown("UI/loadingTips/tip"));
             Assert.Equal(0, _activity.logins);
             if (c[1] != null)
             {
@@ -214,18 +207,18 @@ public class LoaderFlowTests : SceneTest, IDisposable
     {
         _activity = new GameActivity { versionUpdateCode = "NormalUpdateLoading" };
         start();
-        Assert.True(runUntil(() => shown("UI/loading_1/progress_txt") != ""));
+        Assert.True(runUntil(() => LoaderScene.shown("UI/loading_1/progress_txt") != ""));
         UIProgressBar bar = GameObject.Find("UI/loading_1/progress_bar").GetComponent<UIProgressBar>();
         Assert.InRange(bar.value, 0.01f, 0.79f);
-        Assert.Equal("不用担心，加载不消耗流量，精彩内容马上开始！", shown("UI/loading_1/progress_txt"));
+        Assert.Equal("不用担心，加载不消耗流量，精彩内容马上开始！", LoaderScene.shown("UI/loading_1/progress_txt"));
         Assert.True(PlayerPrefs.HasKey("firstLoginGame"));
 
         PlayerLoopStandIn.Run(null, 30);
         Assert.Equal(0.8f, bar.value);
-        Assert.Equal("80%", shown("UI/loading_1/progressValue_txt"));
+        Assert.Equal("80%", LoaderScene.shown("UI/loading_1/progressValue_txt"));
         Assert.Equal(0.8f * 563 - 285, GameObject.Find("UI/loading_1/JiQiRenQ_CH_All").transform.localPosition.x);
 
         PlayerLoopStandIn.Run(null, 120);
-        Assert.Contains(shown("UI/loading_1/progress_txt"), HjFilePath.GAME_LOADING_TIPS);
+        Assert.Contains(LoaderScene.shown("UI/loading_1/progress_txt"), HjFilePath.GAME_LOADING_TIPS);
     }
 }

@@ -6,7 +6,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>A Java object: here the .NET object that stands in for it.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly object _target;
         protected Type javaClass;
@@ -46,10 +46,6 @@ namespace UnityEngine
                 value = new AndroidJavaObject(value);
             }
             return (T)value;
-        }
-
-        public void Dispose()
-        {
         }
     }
 

@@ -2,7 +2,6 @@
 // player preferences and the movie player of a device.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -22,9 +21,9 @@ namespace UnityEngine
     {
         public static int targetFrameRate = -1;
         public static bool isEditor;
-        public static string dataPath = AppContext.BaseDirectory.TrimEnd('/');
-        public static string streamingAssetsPath = Path.Combine(dataPath, "StreamingAssets");
-        public static string persistentDataPath = Path.Combine(dataPath, "PersistentData");
+        public static string dataPath;
+        public static string streamingAssetsPath;
+        public static string persistentDataPath;
 
         /// <summary>Ends the run: the player loop runs no more frames.</summary>
         public static void Quit()

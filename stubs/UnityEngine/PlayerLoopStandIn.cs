@@ -137,13 +137,14 @@ namespace UnityEngine
         internal static void send(MonoBehaviour mb, string method, object arg = null)
         {
             MethodInfo m = findMethod(mb.GetType(), method);
-            if (m == null || m.GetParameters().Length > 1)
+            int parameters = m == null ? 2 : m.GetParameters().Length;
+            if (parameters > 1)
             {
                 return;
             }
             try
             {
-                m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { arg });
+                m.Invoke(mb, parameters == 0 ? null : new object[] { arg });
             }
             catch (TargetInvocationException e)
             {

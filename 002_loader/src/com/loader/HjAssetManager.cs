@@ -341,7 +341,8 @@ namespace com.loader
         public void unloadAsset(string path, string fileName, AssetType type = AssetType.ASSET_BUNDLE, bool unload = false)
         {
             string url = path + fileName;
-            unloadAssetByUrl(url, type, unload); // as given, e.g. under serverPathRoot
+            // The url as given, for a bundle cached under another root such as serverPathRoot.
+            unloadAssetByUrl(url, type, unload);
             // Strip either root and then try both, because loadAssetBundle may have cached the
             // bundle under either one. Example: dataPath + "a.unity3d" releases dataPath +
             // "a.unity3d" and persistentDataPath + "a.unity3d".
