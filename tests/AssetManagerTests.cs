@@ -74,9 +74,10 @@ public class AssetManagerTests : SceneTest, IDisposable
         put("d/b");
         int fails = 0, failsWhenNextLoaded = -1;
         HjBaseLoader missing = am.loadAssetBundle("", "a", null, false, false, l => fails++);
+        am.loadAssetBundle("", "a", null, false, false, l => fails += 10);
         am.loadAssetBundle("", "b", l => failsWhenNextLoaded = fails);
         PlayerLoopStandIn.Run(() => failsWhenNextLoaded >= 0, 10);
-        Assert.Equal(4, failsWhenNextLoaded);
+        Assert.Equal(11, failsWhenNextLoaded);
         Assert.Equal(0, missing.tryLoadNum);
     }
 
@@ -184,13 +185,13 @@ public class AssetManagerTests : SceneTest, IDisposable
     {
         int[] atlases = { 3, 4, 6, 9, 12, 17, 18, 19, 20 };
         am.setVersionDic(versions(), versions("*Fonts/SimHei.unity3d=1"));
-        am.commonList.ForEach(f => put("p/" + f));
+        am.commonList.Skip(1).ToList().ForEach(f => put("p/" + f));
         Array.ForEach(atlases, i => put("p/" + second[i] + ".unity3d", atlas));
         int called = 0;
         HjCommonAsset c = HjCommonAsset.Instance;
         c.loadFirstAsset(() => called++);
-        PlayerLoopStandIn.Run(() => called > 0, 5);
-        Assert.All(am.commonList, f => Assert.Equal(HjDownLoadState.Loaded, am.loadAssetBundle(f, "").state));
+        PlayerLoopStandIn.Run(() => called > 0, 10);
+        Assert.All(am.commonList.Skip(1), f => Assert.Equal(HjDownLoadState.Loaded, am.loadAssetBundle(f, "").state));
         PlayerLoopStandIn.Run(null, 12);
         Assert.Equal(1, called);
         UIAtlas[] got = { c.armyIconAtlas, c.armySoulAtlas, c.commonAtlas, c.legendGunAtlas, c.skillAtlas, c.vipIconAtlas,

@@ -75,6 +75,7 @@ public class EffectTouchUiTests : SceneTest
             Assert.Equal(f >= 18 && f < 25, boom != null);
             PlayerLoopStandIn.Step();
         }
+        Assert.Equal(10, at.Count);
         Assert.Equal(new[] { 3, 4 }, new SortedSet<int>(at.Zip(at.Skip(1), (x, y) => y - x)));
 
         go.SetActive(false);
@@ -103,6 +104,11 @@ public class EffectTouchUiTests : SceneTest
         Assert.Equal(111, m.matState);
         m.updateStateNow(101);
         Assert.Equal(new[] { "a (Instance)", "c (Instance)" }, Array.ConvertAll(r.materials, x => x.name));
+
+        r = new GameObject("early").AddComponent<Renderer>();
+        r.materials = new[] { new Material("a"), new Material("b") };
+        r.gameObject.AddComponent<HjRenderMaterial>().updateStateNow(10);
+        Assert.Equal(new[] { "b (Instance)" }, Array.ConvertAll(r.materials, x => x.name));
     }
 
     [Fact]

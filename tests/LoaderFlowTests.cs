@@ -115,6 +115,16 @@ public class LoaderFlowTests : SceneTest, IDisposable
     }
 
     [Fact]
+    public void failedDownloadShowsNetworkTipWhoseButtonQuits()
+    {
+        File.Delete(Path.Combine(_server, "Config/GameVersion.unity3d"));
+        start();
+        Assert.True(runUntil(() => LoaderScene.shown("UI/loadingTips/tip") == "网络连接错误，请检查网络"));
+        click("UI/loadingTips/win_1/btn_1");
+        Assert.True(_activity.closed && PlayerLoopStandIn.hasQuit);
+    }
+
+    [Fact]
     public void bigUpdateOffWifiAsksFirst()
     {
         string list = Path.Combine(_server, "2/Config/AssetsList.unity3d");

@@ -48,7 +48,7 @@ public class HjBarrage : MonoBehaviour {
         _currentFrame++;
 		// currentTime is never reset after a shot, so once delay has passed, only the random frame
 		// gap paces firing.
-		if (currentTime >= delay && _currentFrame >= _randomFrame) {
+		if (currentNum > 0 && currentTime >= delay && _currentFrame >= _randomFrame) {
             _currentFrame = 0;
 			setRandomFrame();
             GameObject go = null;

@@ -767,6 +767,10 @@ public class HjGameLoading : MonoBehaviour {
             {
                 hotUpdateEnd();
             }
+            else
+            {
+                showLoadingTips(1, "更新失败，请稍后再试", quitGame, null, "退出游戏");
+            }
         }
         else if (_needSave && Time.time > _nextSaveTime)
         {
@@ -828,6 +832,7 @@ public class HjGameLoading : MonoBehaviour {
         catch (Exception e)
         {
             HjDebugUtil.Log("================================================================  error  " + e.Message);
+            showLoadingTips(1, "更新失败，请稍后再试", quitGame, null, "退出游戏");
         }
         
     }
@@ -988,6 +993,7 @@ public class HjGameLoading : MonoBehaviour {
     {
         HjWwwLoader wwwLoader = loader as HjWwwLoader;
         HjDebugUtil.LogError("更新文件失败:" + wwwLoader.getUrl());
+        showLoadingTips(1, "网络连接错误，请检查网络", quitGame, null, "退出游戏");
     }
     public delegate void BtnCallback();
 

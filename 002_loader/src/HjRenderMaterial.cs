@@ -30,12 +30,15 @@ public class HjRenderMaterial : MonoBehaviour {
 
 		//最大材質状態
 		float n = 0;
-		// One '1' digit per material, so three materials give 111 and all start shown.
+		// One '1' digit per material, so three materials give 111 and all start shown; a state
+		// requested before this first run is kept, and refresh then shows it.
 		for (int i = (int)_maxMatNum -1 ; i >= 0; i--) {
 			n += Mathf.Pow(10,i);
 		}
-		matState = n;
-		_curMatState = matState;
+		if (matState == _curMatState) {
+			matState = n;
+		}
+		_curMatState = n;
 	}
 
 	private void refresh(){

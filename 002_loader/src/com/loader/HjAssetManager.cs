@@ -150,13 +150,14 @@ namespace com.loader
             {
                 HjBaseLoader loader = _assetsDic[url];
                 //如果存在素材，没加载完等待，加载完返回
-                if (callBack != null)
+                if (callBack != null || failCallBack != null)
                 {
-                    // A cached request only acts when callBack is given; failCallBack alone is
-                    // ignored here.
                     if (loader.state == HjDownLoadState.Loaded || loader.state == HjDownLoadState.Stored)
                     {
-                        callBack(loader);
+                        if (callBack != null)
+                        {
+                            callBack(loader);
+                        }
                     }
                     else if (loader.state == HjDownLoadState.LoadFailure || loader.state == HjDownLoadState.StoreFailure)
                     {
@@ -170,9 +171,9 @@ namespace com.loader
                     }
                     else
                     {
-                        // Still loading: only the finish callback is attached here, not the fail
-                        // callback.
+                        // Still loading: both callbacks are attached.
                         loader.assetFinishCallback += callBack;
+                        loader.assetFailCallback += failedForGood(failCallBack);
                     }
                 }
                 return loader;
@@ -199,7 +200,7 @@ namespace com.loader
             }
             if (failCallBack != null)
             {
-                currentLoader.assetFailCallback += failCallBack;
+                currentLoader.assetFailCallback += failedForGood(failCallBack);
             }
             //是否立即加载
             if (type == AssetType.RESOURCES)
@@ -222,9 +223,10 @@ namespace com.loader
             else
             {
                 // Added after the caller's callbacks, so in the multicast call the caller's
-                // handlers run before the queue moves on.
+                // handlers run before the queue moves on. loadFailAsset goes first instead, so a
+                // retry has started before the caller's fail callbacks are asked.
                 currentLoader.assetFinishCallback += loadNextAsset;
-                currentLoader.assetFailCallback += loadFailAsset;
+                currentLoader.assetFailCallback = new LoadAssetFinish(loadFailAsset) + currentLoader.assetFailCallback;
                 _waitList.Add(currentLoader);
                 // Starts this loader now only if a slot is free; otherwise it waits in _waitList
                 // in request order.
@@ -232,6 +234,21 @@ namespace com.loader
             }
             return currentLoader;
 
+        }
+
+        /// <summary>
+        /// Calls failCallBack only when the load has failed for good, not while a retry loads it
+        /// again.
+        /// </summary>
+        private static LoadAssetFinish failedForGood(LoadAssetFinish failCallBack)
+        {
+            return delegate(HjBaseLoader loader)
+            {
+                if (failCallBack != null && loader.state == HjDownLoadState.LoadFailure)
+                {
+                    failCallBack(loader);
+                }
+            };
         }
 
         /// <summary>
@@ -301,7 +318,7 @@ namespace com.loader
                 loadNextAsset(null);
             }else{
                 // Out of retries: clearing the fail delegate removes this handler and the
-                // caller's, then the slot is freed.
+                // caller's, then the slot is freed; the caller's still run for this failure.
                 loader.assetFailCallback = null;
                 loadNextAsset(loader);
             }

@@ -70,7 +70,7 @@ namespace com.loader
             // The callback is kept in a field, so a second call before the first finishes replaces
             // it and only the latest caller is notified.
             this.callback = callback;
-            // The counter starts at the list size; each success in onCommonFinish lowers it by
+            // The counter starts at the list size; each finished or failed bundle lowers it by
             // one.
             assetsCount = HjAssetManager.Instance.commonList.Count;
 
@@ -133,13 +133,17 @@ namespace com.loader
         void onCommonFail(HjBaseLoader loader)
         {
             HjDebugUtil.Log("！！！素材加载失败:   " + loader.getUrl());
+            // A bundle of the set still loading counts as done once it has failed for good, so the
+            // set still finishes; a failed atlas load after that is only logged.
+            if (assetsCount > 0)
+            {
+                onCommonFinish(loader);
+            }
         }
 
         void onCommonFinish(HjBaseLoader loader)
         {
-            // Only successful loads decrement the count; a failure goes to onCommonFail, which
-            // just logs, so a single failed bundle leaves assetsCount above zero and the callback
-            // and the atlas loads in checkFinish never run.
+            // Finished loads, and through onCommonFail failed ones, decrement the count.
             assetsCount--;
             checkFinish();
         }
@@ -179,44 +183,43 @@ namespace com.loader
         }
 
         /// <summary>
-        /// Assumes the loader is an HjWwwLoader whose bundle loaded and whose main asset is a
-        /// GameObject with a UIAtlas; any of these missing throws a NullReferenceException here.
-        /// The other atlas handlers below make the same assumption.
+        /// Takes the UIAtlas of the loaded bundle's main asset; a download that gave no bundle
+        /// leaves the atlas null. The other atlas handlers below do the same.
         /// </summary>
         void onArmyIconFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            armyIconAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            armyIconAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onCommonAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            commonAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            commonAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onWeaponAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            weaponAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            weaponAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onWeaponBigIconAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            weaponBigIconAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            weaponBigIconAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onWeaponItemAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            weaponItemAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            weaponItemAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onVipIconAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            vipIconAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            vipIconAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         /// <summary>
@@ -225,19 +228,19 @@ namespace com.loader
         void onKillAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            skillAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            skillAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onLegendAtalsFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            legendGunAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            legendGunAtlas = downloader.GetComponent<UIAtlas>();
         }
 
         void onArmySoulAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
-            armySoulAtlas = (downloader.assetBundle.mainAsset as GameObject).GetComponent<UIAtlas>();
+            armySoulAtlas = downloader.GetComponent<UIAtlas>();
         }
     }
 
