@@ -51,8 +51,7 @@ public class HjBarrage : MonoBehaviour {
 		if (currentNum > 0 && currentTime >= delay && _currentFrame >= _randomFrame) {
             _currentFrame = 0;
 			setRandomFrame();
-            GameObject go = null;
-            go = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
+            GameObject go = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
             
 			// The box offset is turned by this launcher's rotation and added to its position. The
 			// box's own position and scale are not applied.
@@ -95,8 +94,7 @@ public class HjBarrage : MonoBehaviour {
 
     Vector3 getPoint()
     {
-        Vector3 point;
-        point = new Vector3();
+        Vector3 point = new Vector3();
 
         // With no box, the offset stays zero and shots land on the launcher itself.
         if (box)

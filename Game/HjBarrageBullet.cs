@@ -8,8 +8,7 @@ public class HjBarrageBullet : MonoBehaviour {
     }
     void onArrive(object[] go)
     {
-        GameObject eggExplode;
-        eggExplode = (GameObject)Instantiate(go[1] as GameObject, (go[0] as GameObject).transform.position, (go[0] as GameObject).transform.rotation);
+        GameObject eggExplode = (GameObject)Instantiate(go[1] as GameObject, (go[0] as GameObject).transform.position, (go[0] as GameObject).transform.rotation);
         // The explosion lasts the given seconds, while the bullet is destroyed at once.
         Destroy(eggExplode, (float)go[2]);
         Destroy(go[0] as GameObject);

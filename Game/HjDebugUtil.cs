@@ -91,7 +91,7 @@ public class HjDebugUtil
 
         // Forwarding depends only on EnableSend and the filter, not on EnableLog, so errors can
         // reach the server while console logging is off. A null message throws at ToString.
-        if (EnableSend && (object)Func != null)
+        if (EnableSend && Func != null)
         {
             Func(message.ToString());
         }

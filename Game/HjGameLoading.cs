@@ -546,7 +546,7 @@ public class HjGameLoading : MonoBehaviour {
     {
         Stream fileStream = null;
         string path = checkPath(HjFilePath.persistentDataPath + fileName);
-        string filePath = path.Substring(0, path.LastIndexOf("/")); ;
+        string filePath = path.Substring(0, path.LastIndexOf("/"));
         bool result = false;
         try
         {
@@ -843,8 +843,7 @@ public class HjGameLoading : MonoBehaviour {
 		foreach (XmlNode verNode in node)
 		{
 			XmlElement e = verNode as XmlElement;
-            HjVersionXmlNode vn;
-			vn = new HjVersionXmlNode();
+			HjVersionXmlNode vn = new HjVersionXmlNode();
 			vn.path = e.GetAttribute("path");
 			vn.md5 = e.GetAttribute("md5");
 			vn.size = int.Parse(e.GetAttribute("size"));
@@ -872,7 +871,7 @@ public class HjGameLoading : MonoBehaviour {
     {
         path = checkPath(path);
         Stream fileStream = null;
-        string filePath = path.Substring(0, path.LastIndexOf("/")); ;
+        string filePath = path.Substring(0, path.LastIndexOf("/"));
         bool result = false;
         try
         {
@@ -961,29 +960,16 @@ public class HjGameLoading : MonoBehaviour {
     {
         if (_isUpdate)
         {
-            string point;
-            switch ((int)Time.time % 3)
-            {
-                case 1:
-                    point = ".  ";
-                    break;
-                case 2:
-                    point = ".. ";
-                    break;
-                default:
-                    point = "...";
-                    break;
-            }
             if (_updateTotal > 0)
             {
                 HjWwwLoader wwwLoader = HjAssetManager.Instance.currentLoader as HjWwwLoader;
                 if (wwwLoader != null && wwwLoader.downloader != null)
                 {
-                    setProgress((float)(_updateNum + wwwLoader.downloader.bytesDownloaded) / (float)_updateTotal, 0);
+                    setProgress((float)(_updateNum + wwwLoader.downloader.bytesDownloaded) / _updateTotal, 0);
                 }
                 else
                 {
-                    setProgress((float)_updateNum / (float)_updateTotal, 0);
+                    setProgress((float)_updateNum / _updateTotal, 0);
                 }
             }
         }

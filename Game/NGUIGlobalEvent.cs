@@ -18,7 +18,7 @@ public class NGUIGlobalEvent
 	
 	private static NGUIGlobalEvent _instance;
 	
-	private NGUIGlobalEvent.Callback notifyCallback;
+	private Callback notifyCallback;
 	
 	private NGUIGlobalEvent ()
 	{
