@@ -22,11 +22,11 @@ public class HjRenderMaterial : MonoBehaviour {
 		// The full list is kept so hidden materials can be shown again.
 		_matAllList = new List<Material>(renderer.materials);
 		foreach (Material mat in _matAllList) {
-			HjDebugUtil.Log("材质:"+mat.name, 4);
+			HjDebugUtil.Log("材质:"+mat.name, HjDebugUtil.FILTER_MODULE);
 		}
 
 		_maxMatNum = _matAllList.Count;
-		HjDebugUtil.Log("材质数:"+_maxMatNum, 4);
+		HjDebugUtil.Log("材质数:"+_maxMatNum, HjDebugUtil.FILTER_MODULE);
 
 		//最大材質状態
 		float n = 0;
@@ -48,7 +48,7 @@ public class HjRenderMaterial : MonoBehaviour {
 		//状態が変わったときだけ処理してあげる
 		if (matState != _curMatState) {
 			_curMatState = matState;
-			HjDebugUtil.Log("RenderMaterial当前状态:"+_curMatState, 4);
+			HjDebugUtil.Log("RenderMaterial当前状态:"+_curMatState, HjDebugUtil.FILTER_MODULE);
 			List<Material> _matRefreshList = new List<Material>();
 			string matStateStr = ((int)(matState)).ToString();
 			for (int i = matStateStr.Length - 1; i >= 0; i--) {

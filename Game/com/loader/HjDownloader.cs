@@ -670,7 +670,7 @@ namespace com.loader
                     System.IO.File.Delete(_assetpath);
                 }
 
-                HjDebugUtil.Log("写入文件:" + _assetpath, 4);
+                HjDebugUtil.Log("写入文件:" + _assetpath, HjDebugUtil.FILTER_MODULE);
                 System.IO.FileInfo file = new System.IO.FileInfo(_assetpath);
                 fs = new System.IO.FileStream(file.FullName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
 
@@ -679,7 +679,7 @@ namespace com.loader
             }
             catch (System.IO.IOException ex)
             {
-                HjDebugUtil.Log(ex.Message, 4);
+                HjDebugUtil.Log(ex.Message, HjDebugUtil.FILTER_MODULE);
                 return result;
             }
             finally
