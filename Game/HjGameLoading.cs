@@ -617,9 +617,9 @@ public class HjGameLoading : MonoBehaviour {
         TextAsset ta = wwwLoader.assetBundle.mainAsset as TextAsset;
         _newXmlDoc.LoadXml(ta.text);
 
-        HjGlobalSingletonFirst.androidPlatformSDK.getNetType(getSDCardPathSDKCallBack);
+        HjGlobalSingletonFirst.androidPlatformSDK.getNetType(getNetTypeSDKCallBack);
     }
-    void getSDCardPathSDKCallBack()
+    void getNetTypeSDKCallBack()
     {
         _newDic = xmlToDictionary(_newXmlDoc);
         

@@ -96,7 +96,7 @@ public class HjTouchBase : MonoBehaviour
 
 					// Cancels the earlier hide timer so a new tap gets its full 20 frames.
 					HjGlobalFrameManager.GetInstance().clearFrameInterval(sid);
-					sid = HjGlobalFrameManager.GetInstance().waitForFrames(anaOver,20);
+					sid = HjGlobalFrameManager.GetInstance().waitForFrames(animOver,20);
 
 					TOUCH_LIST_ID.Add(TOUCH_LIST[i].fingerId);
 				}else if(TOUCH_LIST[i].phase == TouchPhase.Ended || TOUCH_LIST[i].phase == TouchPhase.Canceled)
@@ -107,7 +107,7 @@ public class HjTouchBase : MonoBehaviour
 		}
 	}
 
-	void anaOver(FrameObject fo)
+	void animOver(FrameObject fo)
 	{
 		Anim.StopPlayback();
 		FingerTouch.SetActive(false);

@@ -171,8 +171,8 @@ namespace com.loader
                 //加载公共图片图集
                 HjAssetManager.Instance.loadAssetBundle("Atlas/", "CommonAtlas.unity3d", new LoadAssetFinish(onCommonAtlasFinish), false, false, new LoadAssetFinish(this.onCommonFail));
                 //加载神器图集
-                HjAssetManager.Instance.loadAssetBundle("Atlas/", "gunKingAtlas.unity3d", new LoadAssetFinish(onLegendAtalsFinish), false, false, new LoadAssetFinish(this.onCommonFail));
-                HjAssetManager.Instance.loadAssetBundle("Atlas/", "MechaSkillIconAtlas.unity3d", new LoadAssetFinish(onKillAtlasFinish), false, false, new LoadAssetFinish(this.onCommonFail));
+                HjAssetManager.Instance.loadAssetBundle("Atlas/", "gunKingAtlas.unity3d", new LoadAssetFinish(onLegendAtlasFinish), false, false, new LoadAssetFinish(this.onCommonFail));
+                HjAssetManager.Instance.loadAssetBundle("Atlas/", "MechaSkillIconAtlas.unity3d", new LoadAssetFinish(onSkillAtlasFinish), false, false, new LoadAssetFinish(this.onCommonFail));
 
                 HjAssetManager.Instance.loadAssetBundle("Atlas/", "VipIconAtlas.unity3d", new LoadAssetFinish(onVipIconAtlasFinish), false, false, new LoadAssetFinish(this.onCommonFail));
                 //加载武器素材
@@ -225,13 +225,13 @@ namespace com.loader
         /// <summary>
         /// Assigns skillAtlas from the mecha skill icon bundle.
         /// </summary>
-        void onKillAtlasFinish(HjBaseLoader loader)
+        void onSkillAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
             skillAtlas = downloader.GetComponent<UIAtlas>();
         }
 
-        void onLegendAtalsFinish(HjBaseLoader loader)
+        void onLegendAtlasFinish(HjBaseLoader loader)
         {
             HjWwwLoader downloader = loader as HjWwwLoader;
             legendGunAtlas = downloader.GetComponent<UIAtlas>();
