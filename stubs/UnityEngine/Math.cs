@@ -189,12 +189,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
         public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         /// <summary>The keys' colours and alphas interpolated at t, clamped to 0..1.</summary>
         public Color Evaluate(float time)
         {

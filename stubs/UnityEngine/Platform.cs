@@ -75,12 +75,6 @@ namespace UnityEngine
         public static bool HasKey(string key) { return _ints.ContainsKey(key); }
         public static void SetInt(string key, int value) { _ints[key] = value; }
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            int value;
-            return _ints.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
         /// <summary>Nothing to write: the preferences live in memory.</summary>
         public static void Save() { }
 
